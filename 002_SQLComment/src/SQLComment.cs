@@ -92,7 +92,7 @@ namespace TabsStudioSQLComment
         }
 
 
-        public void Configure(Window parent)
+        public void Configure(System.Windows.Window parent)
         {
             OptionsDialog optionsDialog = new OptionsDialog(options);
             optionsDialog.Owner = parent;

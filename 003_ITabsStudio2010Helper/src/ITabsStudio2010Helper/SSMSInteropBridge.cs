@@ -72,4 +72,20 @@ namespace ITabsStudio2010Helper
         void DetachAll();
         void ShowAll();
     }
+
+    /// <summary> 
+    /// Service type under which ITabGroupsService is registered
+    /// </summary>
+    [Guid("2D8B05C3-B3CD-4CA5-8168-BB52CBECB2BC")]
+    public interface STabGroupsService
+    {
+    }
+
+    /// <summary> 
+    /// Service type under which ITabWindowsService is registered
+    /// </summary>
+    [Guid("7E731375-EBBF-4AF2-8292-6D28F19C2798")]
+    public interface STabWindowsService
+    {
+    }
 }
