@@ -15,6 +15,27 @@ namespace TabsStudioTroubleshooter
 
         //------------------------------------------------------
 
+        public CommandEventsListener(DTE2 dte_, BackgroundLogger logger_)
+        {
+            dte = dte_;
+            logger = logger_;
+
+            commands = dte.Commands as Commands2;
+
+            events = dte.Events;
+            commandEvents = events.get_CommandEvents("{00000000-0000-0000-0000-000000000000}", 0);
+            commandEvents.AfterExecute += OnAfterExecute;
+            commandEvents.BeforeExecute += OnBeforeExecute;
+        }
+
+        public void Stop()
+        {
+            commandEvents.AfterExecute -= OnAfterExecute;
+            commandEvents.BeforeExecute -= OnBeforeExecute;
+        }
+
+        //------------------------------------------------------
+
         void OnAfterExecute(string Guid, int ID, object CustomIn, object CustomOut)
         {
             Log("AfterExecute " + GetCommandInfo(Guid, ID));

@@ -14,6 +14,29 @@ namespace TabsStudioTroubleshooter
 
         //------------------------------------------------------
 
+        public DocumentEventsListener(DTE2 dte_, BackgroundLogger logger_)
+        {
+            dte = dte_;
+            logger = logger_;
+
+            events = dte.Events;
+            documentEvents = events.get_DocumentEvents(null);
+            documentEvents.DocumentOpening += OnDocumentOpening;
+            documentEvents.DocumentOpened += OnDocumentOpened;
+            documentEvents.DocumentClosing += OnDocumentClosing;
+            documentEvents.DocumentSaved += OnDocumentSaved;
+        }
+
+        public void Stop()
+        {
+            documentEvents.DocumentOpening -= OnDocumentOpening;
+            documentEvents.DocumentOpened -= OnDocumentOpened;
+            documentEvents.DocumentClosing -= OnDocumentClosing;
+            documentEvents.DocumentSaved -= OnDocumentSaved;
+        }
+
+        //------------------------------------------------------
+
         void OnDocumentOpening(string s, bool b)
         {
             Log("DocumentOpening " + GetExtension(s) + " ReadOnly=" + b);

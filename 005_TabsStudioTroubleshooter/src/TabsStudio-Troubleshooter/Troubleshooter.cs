@@ -144,7 +144,7 @@ namespace TabsStudioTroubleshooter
             backgroundLogger.WriteLine(message, "Tabs Studio, " + tags);
         }
 
-        public void Configure(Window parent)
+        public void Configure(System.Windows.Window parent)
         {
             OptionsDialog dlg = new OptionsDialog(options);
             dlg.Owner = parent;

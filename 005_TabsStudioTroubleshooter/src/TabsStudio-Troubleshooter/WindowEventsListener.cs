@@ -21,6 +21,31 @@ namespace TabsStudioTroubleshooter
 
         //------------------------------------------------------
 
+        public WindowEventsListener(DTE2 dte_, BackgroundLogger logger_)
+        {
+            dte = dte_;
+            logger = logger_;
+
+            InitObjectKinds();
+
+            events = dte.Events;
+            windowEvents = events.get_WindowEvents(null);
+            windowEvents.WindowActivated += OnWindowActivated;
+            windowEvents.WindowClosing += OnWindowClosing;
+            windowEvents.WindowCreated += OnWindowCreated;
+            windowEvents.WindowMoved += OnWindowMoved;
+        }
+
+        public void Stop()
+        {
+            windowEvents.WindowActivated -= OnWindowActivated;
+            windowEvents.WindowClosing -= OnWindowClosing;
+            windowEvents.WindowCreated -= OnWindowCreated;
+            windowEvents.WindowMoved -= OnWindowMoved;
+        }
+
+        //------------------------------------------------------
+
         void OnWindowActivated(Window wgot, Window wlost)
         {
             Log("WindowActivated " + GetWindowInfo(wlost) + " -> " + GetWindowInfo(wgot));
@@ -127,7 +152,7 @@ namespace TabsStudioTroubleshooter
                 }
             }
 
-            foreach (FieldInfo fi in typeof(Constants).GetFields(flags))
+            foreach (FieldInfo fi in typeof(EnvDTE.Constants).GetFields(flags))
             {
                 object o = fi.GetValue(null);
                 if (o != null && o is string)
