@@ -116,6 +116,11 @@ public class SQLCommentTests
         commands.Exec("TabsStudio.Connect.SetSQLCommentFromSelection", vsCommandExecOption.vsCommandExecOptionDoDefault, ref input, ref output, ref handled);
         Assert.Equal("$_ Monthly report", Comment(tab.TitleManager));
         Assert.Null(Comment(other.TitleManager));
+
+        // from the tab's context menu, a tab of one extension shows the comment in its own title
+        var fromMenu = NewTab("SQLQuery4.sql", Extension("SQLQuery4.sql", ""));
+        new CommandsImpl(new TabManager(new Options()), null, dte.Object).CommentFromSelectionTab(fromMenu);
+        Assert.Equal("$_ Monthly report", Comment(fromMenu.TitleManager));
     }
 
     [Fact]

@@ -35,7 +35,7 @@ namespace TabsStudioSQLComment
             TabExtension ext = GetActiveExtension(tab);
             String comment = EnterComment(ext);
             if (comment == null) return;
-            tabManager.SetTabExtensionComment(ext, comment);
+            CommentTabExtension(tab, ext, comment);
         }
 
         public void CommentFromSelectionTab(Tab tab)
@@ -43,7 +43,7 @@ namespace TabsStudioSQLComment
             TabExtension ext = GetActiveExtension(tab);
             String comment = GetSelectionText();
             if (comment == null) return;
-            tabManager.SetTabExtensionComment(ext, comment);
+            CommentTabExtension(tab, ext, comment);
         }
 
         public void SetSQLComment()
