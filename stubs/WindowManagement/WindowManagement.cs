@@ -1,7 +1,7 @@
 // Stand-in for Visual Studio's internal window manager (the view manager of its WPF shell and the
 // DTE windows of Microsoft.VisualStudio.Platform.WindowManagement). It is part of Visual Studio,
-// not served and not rebuilt: this holds only what the TabGroupsService classes of 006 and 007
-// call of it. Visual Studio creates and fills these objects.
+// not served and not rebuilt: this holds only what the TabGroupsService classes of
+// TabsStudio2010Helper and TabsStudioEA call of it. Visual Studio creates and fills these objects.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
