@@ -37,9 +37,9 @@ namespace TabsStudioTroubleshooter
 
         //------------------------------------------------------
 
-        void OnDocumentOpening(string s, bool b)
+        void OnDocumentOpening(string documentPath, bool readOnly)
         {
-            Log("DocumentOpening " + GetExtension(s) + " ReadOnly=" + b);
+            Log("DocumentOpening " + GetExtension(documentPath) + " ReadOnly=" + readOnly);
         }
 
         void OnDocumentOpened(Document d)

@@ -27,61 +27,61 @@ namespace TabsStudioTroubleshooter
         public int OnAfterCloseSolution(object pUnkReserved)
         {
             Log("AfterCloseSolution");
-            return 0;
+            return VSConstants.S_OK;
         }
 
         public int OnAfterLoadProject(IVsHierarchy pStubHierarchy, IVsHierarchy pRealHierarchy)
         {
             Log("AfterLoadProject " + GetProjectInfo(pRealHierarchy));
-            return 0;
+            return VSConstants.S_OK;
         }
 
         public int OnAfterOpenProject(IVsHierarchy pHierarchy, int fAdded)
         {
             Log("AfterOpenProject Added=" + fAdded + " " + GetProjectInfo(pHierarchy));
-            return 0;
+            return VSConstants.S_OK;
         }
 
         public int OnAfterOpenSolution(object pUnkReserved, int fNewSolution)
         {
             Log("AfterOpenSolution NewSolution=" + fNewSolution);
-            return 0;
+            return VSConstants.S_OK;
         }
 
         public int OnBeforeCloseProject(IVsHierarchy pHierarchy, int fRemoved)
         {
             Log("BeforeCloseProject Removed=" + fRemoved + " " + GetProjectInfo(pHierarchy));
-            return 0;
+            return VSConstants.S_OK;
         }
 
         public int OnBeforeCloseSolution(object pUnkReserved)
         {
             Log("BeforeCloseSolution");
-            return 0;
+            return VSConstants.S_OK;
         }
 
         public int OnBeforeUnloadProject(IVsHierarchy pRealHierarchy, IVsHierarchy pStubHierarchy)
         {
             Log("BeforeUnloadProject " + GetProjectInfo(pRealHierarchy));
-            return 0;
+            return VSConstants.S_OK;
         }
 
         public int OnQueryCloseProject(IVsHierarchy pHierarchy, int fRemoving, ref int pfCancel)
         {
             Log("QueryCloseProject Removing=" + fRemoving + " " + GetProjectInfo(pHierarchy));
-            return 0;
+            return VSConstants.S_OK;
         }
 
         public int OnQueryCloseSolution(object pUnkReserved, ref int pfCancel)
         {
             Log("QueryCloseSolution");
-            return 0;
+            return VSConstants.S_OK;
         }
 
         public int OnQueryUnloadProject(IVsHierarchy pRealHierarchy, ref int pfCancel)
         {
             Log("QueryUnloadProject " + GetProjectInfo(pRealHierarchy));
-            return 0;
+            return VSConstants.S_OK;
         }
 
         //--------------------------------------------------------
@@ -101,7 +101,7 @@ namespace TabsStudioTroubleshooter
             try
             {
                 object o;
-                pHierarchy.GetProperty(VSConstants.VSITEMID_ROOT, -2027, out o);
+                pHierarchy.GetProperty(VSConstants.VSITEMID_ROOT, (int)__VSHPROPID.VSHPROPID_ExtObject, out o);
                 Project project = (Project)o;
 
                 result += "CodeModel.Language=";
