@@ -32,9 +32,9 @@ namespace FenreRix.TabsStudioE
 				ViewGroup view_group = GetViewGroup(group);
 				if ( view_group != null)
 				{
-					GroupWithWindows a = new GroupWithWindows();
-					a.group = group;
-					a.windows = new List<WindowInfo>();
+					GroupWithWindows group_with_windows = new GroupWithWindows();
+					group_with_windows.group = group;
+					group_with_windows.windows = new List<WindowInfo>();
 					foreach (ViewElement item in view_group.Children)
 					{
 						if (item.IsVisible)
@@ -45,18 +45,18 @@ namespace FenreRix.TabsStudioE
 								View view = item as View;
 								if (view != null)
 								{
-									WindowInfo b = new WindowInfo();
-									b.env_dte_window = env_dte_window;
-									b.focused = view.IsActive;
-									b.selected = item.IsSelected;
-									b.last_active_document = true;
-									b.preview = DocumentGroup.GetIsPreviewView( view );
-									a.windows.Add( b );
+									WindowInfo window_info = new WindowInfo();
+									window_info.env_dte_window = env_dte_window;
+									window_info.focused = view.IsActive;
+									window_info.selected = item.IsSelected;
+									window_info.last_active_document = true;
+									window_info.preview = DocumentGroup.GetIsPreviewView( view );
+									group_with_windows.windows.Add( window_info );
 								}
 							}
 						}
 					}
-					result.Add(a);
+					result.Add(group_with_windows);
 				}
 			}
 			return result;
@@ -66,7 +66,7 @@ namespace FenreRix.TabsStudioE
 		{
 			List<System.Windows.Window> result = new List<System.Windows.Window>();
 			foreach ( FloatingWindow w in view_manager.FloatingWindowManager.FloatingWindows )
-				result.Add( w as System.Windows.Window );
+				result.Add( w );
 
 			return result;
 		}
