@@ -66,8 +66,7 @@ namespace MideDex.TabsStudio2010Helper
     
     public List<Window> GetFloatingWindows()
     {
-      List<Window> res = new List<Window>();
-      return res;
+      return new List<Window>();
     }
     
     public void ChangeGroup(object env_dte_window, FrameworkElement from_group, FrameworkElement to_group)

@@ -22,7 +22,7 @@ namespace MideDex.TabsStudio2010Helper
     
     private object CreateService(IServiceContainer container, Type serviceType)
     {
-      if ((object)container != (object)this)
+      if (container != this)
       {
         return null;
       }
