@@ -116,7 +116,7 @@ namespace TabsStudioSQLComment
         {
             CommentDialog dialog = new CommentDialog(ext.TitleManager.UntransformedTitle, tabManager.GetComment(ext.Window));
             WindowInteropHelper windowInteropHelper = new WindowInteropHelper(dialog);
-            windowInteropHelper.Owner = (IntPtr)dte.MainWindow.HWnd;
+            windowInteropHelper.Owner = dte.MainWindow.HWnd;
             dialog.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
             if ((bool)dialog.ShowDialog())
